@@ -82,7 +82,9 @@ public static class Program
         }
         else if (command == "show" && words.Count == 2)
         {
-            Show(Find(words[1]));
+            // Every object of that name, as the labels that Benchmark03 spawns share one.
+            Find(words[1]);
+            foreach (GameObject gameObject in All().Where(o => o.name == words[1])) Show(gameObject);
         }
         else
         {

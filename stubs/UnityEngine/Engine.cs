@@ -58,9 +58,8 @@ namespace UnityEngine
         }
 
         /// <summary>The enabled components of type T on the active scene objects.</summary>
-        internal static IEnumerable<T> Scene<T>() => objects.Where(o => o.inScene && o.activeInHierarchy).ToList()
-            .SelectMany(o => o.components).OfType<T>()
-            .Where(c => !(c is Behaviour b) || b.enabled);
+        internal static List<T> Scene<T>() => objects.Where(o => o.inScene && o.activeInHierarchy)
+            .SelectMany(o => o.components).OfType<T>().Where(c => !(c is Behaviour b) || b.enabled).ToList();
 
         static void Send(MonoBehaviour behaviour, string message)
         {

@@ -25,7 +25,7 @@ namespace UnityEngine
             }
         }
 
-        public override string ToString() => $"{name} ({points.Length} vertices, {triangles.Length / 3} triangles)";
+        public override string ToString() => $"{name} ({points.Length} vertices, {triangles.Length / 3} triangles, y {min.y} to {max.y})";
     }
 
     public class MeshFilter : Component
@@ -93,7 +93,7 @@ namespace UnityEngine
         public void SetFloat(int nameID, float value) => floats[nameID] = value;
         public float GetFloat(int nameID) => floats.TryGetValue(nameID, out float value) ? value : 0;
 
-        public override string ToString() => name + string.Concat(floats.Select(f => $" {Shader.PropertyName(f.Key)}={f.Value}"));
+        public override string ToString() => name + string.Concat(floats.Select(f => $" {Shader.PropertyName(f.Key)}={f.Value:0.####}"));
     }
 
     public class Font : Object
