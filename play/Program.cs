@@ -38,6 +38,10 @@ public static class Program
             {
                 Console.WriteLine("error: " + e.Message);
             }
+            catch (TargetInvocationException e)
+            {
+                Console.WriteLine($"error: {e.InnerException.GetType().Name}: {e.InnerException.Message}");
+            }
         }
         return 0;
     }
