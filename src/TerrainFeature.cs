@@ -65,6 +65,7 @@ public class TerrainFeature : MonoBehaviour {
             {
                 z += 1;
                 GameObject chunk = new GameObject("Chunk " + z);
+                chunk.tag = "Ground";
                 Chunk chunkScript = chunk.AddComponent<Chunk>();
                 chunkScript.parentFeature = this;
                 chunk.transform.position = new Vector3(i * 10, 0, f * 10);
@@ -105,6 +106,7 @@ public class TerrainFeature : MonoBehaviour {
         {
             water = GameObject.CreatePrimitive(PrimitiveType.Plane);
             water.name = "Water";
+            water.tag = "Ground";
             water.transform.parent = gameObject.transform;
             water.transform.localScale = new Vector3(10, 1, 10);
             // A plane is 10 units wide, so scale 10 spans 100 units; centre 45 matches the grid

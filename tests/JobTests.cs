@@ -146,12 +146,18 @@ public class JobTests
     }
 
     [Fact]
-    public void DestructModeDestroysTheHoveredBuilding()
+    public void DestructModeDestroysTheHoveredBuildingAndNeverTheGround()
     {
         string output = Play("game", "mouse 400 300", "click \"House Button\"", "", "Mouse0", "", "",
-            "H", "", "", "show Model", "Mouse0", "", "show");
+            "H", "mouse 600 300", "", "", "show \"Chunk 61\"", "Mouse0", "", "show",
+            "mouse 400 300", "", "", "show Model", "Mouse0", "", "show");
+        string[] trees = output.Split("Terrain (active)").Skip(1).ToArray();
+        Assert.Contains("materials: [Grass]", Shown(output, "Chunk 61"));
+        Assert.Equal(100, Count(trees[0], @"^    Chunk \d+ \(active\)$"));
+        Assert.Contains("\nHouse (active)", trees[0]);
         Assert.Contains("materials: [Error, Error, Error, Error]", Shown(output, "Model"));
-        Assert.DoesNotContain("\nHouse (active)", output.Split("Terrain (active)").Last());
+        Assert.Equal(100, Count(trees[1], @"^    Chunk \d+ \(active\)$"));
+        Assert.DoesNotContain("\nHouse (active)", trees[1]);
     }
 
     [Fact]
