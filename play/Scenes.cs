@@ -110,8 +110,9 @@ static class Scenes
         camera.transform.localEulerAngles = new Vector3(90, 0, 0);
 
         var sun = Make<Light>("Sun");
-        sun.gameObject.AddComponent<XRotator>().moon = Make<Light>("Moon");
-        sun.gameObject.GetComponent<XRotator>().moon.intensity = 0;
+        var moon = Make<Light>("Moon");
+        moon.intensity = 0;
+        sun.gameObject.AddComponent<XRotator>().moon = moon;
 
         Make<Core>("Core");
         Make<BasicStarter>("Starter");
