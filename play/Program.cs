@@ -87,8 +87,9 @@ public static class Program
         else if (command == "show" && words.Count == 2)
         {
             // Every object of that name, as the labels that Benchmark03 spawns share one.
-            Find(words[1]);
-            foreach (GameObject gameObject in All().Where(o => o.name == words[1])) Show(gameObject);
+            List<GameObject> named = All().Where(o => o.name == words[1]).ToList();
+            if (named.Count == 0) throw new ArgumentException("no object " + words[1]);
+            named.ForEach(Show);
         }
         else
         {

@@ -91,7 +91,6 @@ namespace UnityEngine
         }
 
         public void SetFloat(int nameID, float value) => floats[nameID] = value;
-        public float GetFloat(int nameID) => floats.TryGetValue(nameID, out float value) ? value : 0;
 
         public override string ToString() => name + string.Concat(floats.Select(f => $" {Shader.PropertyName(f.Key)}={f.Value:0.####}"));
     }
