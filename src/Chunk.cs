@@ -272,9 +272,9 @@ public class Chunk : MonoBehaviour
         {
             if (yPoints == null)
             {
-                // Waits on the chunk inserted just before this one in the dictionary, so edges
-                // from chunks built earlier are ready before being copied.
-                Chunk prevChunk = Map.chunkDictionary.ElementAt(Map.chunkDictionary.Keys.ToList().IndexOf(position)-1).Value;
+                // Waits on the chunk built just before this one, the one before it in the
+                // feature's list, so edges from chunks built earlier are ready before being copied.
+                Chunk prevChunk = parentFeature.chunks[parentFeature.chunks.IndexOf(this)-1];
                 while (prevChunk.generating)
                 {
                     Thread.Sleep(5);

@@ -77,12 +77,18 @@ public class JobTests
     public void EditorButtonsRegenerateAndReset()
     {
         string output = Play("game", "show \"Chunk 12\"", "call Terrain RegenerateChunkMeshes", "show \"Chunk 12\"",
-            "call Terrain Reset", "show");
+            "call Terrain Reset", "show", "call Terrain Generate", "show", "show \"Chunk 100\"",
+            "set \"Chunk 45\" yPoints[2] 4", "", "show \"Chunk 34\"");
+        string[] trees = output.Split("Terrain (active)");
         // Rebuilt from its own corners, the chunk no longer holds the edges it took from its neighbours.
         Assert.NotEqual(Shown(output, "Chunk 12"), Shown(output, "Chunk 12", 1));
         Assert.Contains("(289 vertices, 512 triangles", Shown(output, "Chunk 12", 1));
-        Assert.Equal(0, Count(output.Split("Terrain (active)").Last(), @"^    Chunk"));
-        Assert.Contains("  Chunks (active)\n  Rocks", output);
+        Assert.Equal(0, Count(trees[1], @"^    Chunk"));
+        Assert.Contains("  Chunks (active)\n  Rocks", trees[1]);
+        // Generate after Reset makes the terrain again.
+        Assert.Equal(100, Count(trees[2], @"^    Chunk \d+ \(active\)$"));
+        Assert.Matches(@"^Chunk 100 \(active, tag Ground\)(.*\n)*.*materials: \[Grass\]\n(.*\n)*.*\(289 vertices, 512 triangles", Shown(output, "Chunk 100"));
+        Assert.Contains("yPoints: [4, 0, 0, 0]", Shown(output, "Chunk 34"));
     }
 
     [Fact]
