@@ -60,6 +60,7 @@ public static class Program
         else if (command == "click" && words.Count == 2)
         {
             Button button = Find(words[1]).GetComponent<Button>() ?? throw new ArgumentException(words[1] + " has no Button");
+            if (!button.gameObject.activeInHierarchy) throw new ArgumentException(words[1] + " is hidden");
             button.onClick.Invoke();
             Engine.Frame();
         }

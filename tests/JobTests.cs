@@ -11,7 +11,10 @@ using Xunit;
 /// </summary>
 public class JobTests
 {
-    static string Play(string scene, params string[] commands)
+    static string Play(string scene, params string[] commands) => Play(scene, 0, commands);
+
+    /// <summary>Play, where that many lines are expected to print an error.</summary>
+    static string Play(string scene, int errors, params string[] commands)
     {
         var start = new ProcessStartInfo("dotnet", $"\"{Path.Combine(AppContext.BaseDirectory, "Play.dll")}\" {scene}")
         {
@@ -23,7 +26,7 @@ public class JobTests
         play.StandardInput.Close();
         string output = play.StandardOutput.ReadToEnd();
         play.WaitForExit();
-        Assert.DoesNotContain("error", output);
+        Assert.Equal(errors, Count(output, "error"));
         return output;
     }
 
@@ -94,11 +97,14 @@ public class JobTests
     [Fact]
     public void BuildMenuPicksAndRightClickBacksOut()
     {
-        string output = Play("game", "show", "click \"Tower Button\"", "", "show", "Mouse1", "", "show", "Mouse1", "show", "Mouse1", "show");
+        // The hidden House Button can't be pressed: one error line.
+        string output = Play("game", 1, "show", "click \"Tower Button\"", "", "click \"House Button\"", "show",
+            "Mouse1", "", "show", "Mouse1", "show", "Mouse1", "show");
         string[] trees = output.Split("Terrain (active)").Skip(1).ToArray();
         Assert.Contains("  Tower Button (active)", trees[0]);
         Assert.Contains("  House Button (inactive)", trees[1]);
         Assert.Contains("\nTower (active)", trees[1]);
+        Assert.DoesNotContain("\nHouse (active)", trees[1]);
         Assert.DoesNotContain("\nTower (active)", trees[2]);
         Assert.Contains("  Temple Button (active)", trees[3]);
         Assert.Contains("  Temple Button (inactive)", trees[4]);
@@ -208,7 +214,8 @@ public class JobTests
     public void SunTurnsAndLightsFade()
     {
         string output = Play("game", "wait 1", "show Sun", "KeypadEnter", "KeypadPlus", "KeypadPlus", "KeypadMinus", "show Sun",
-            "set Sun currentXRotation 175", "wait 1", "show Sun", "show Moon", "set Sun currentXRotation 200", "wait 1", "show Moon");
+            "set Sun currentXRotation 175", "wait 1", "show Sun", "show Moon", "set Sun currentXRotation 200", "wait 1", "show Moon",
+            "set Sun currentXRotation 172", "wait 2", "show Sun");
         Assert.Contains("euler (2.55, 315, 0)", Shown(output, "Sun"));
         string byHand = Shown(output, "Sun", 1);
         Assert.Contains("euler (2.65, 315, 0)", byHand);
@@ -216,6 +223,8 @@ public class JobTests
         Assert.Contains("intensity: 0.49", Shown(output, "Sun", 2));
         Assert.Contains("euler (355, 315, 0)", Shown(output, "Moon"));
         Assert.Contains("intensity: 0.25", Shown(output, "Moon", 1));
+        // Faded out, the sun stops at 0.
+        Assert.Contains("intensity: 0\n", Shown(output, "Sun", 3));
     }
 
     [Fact]

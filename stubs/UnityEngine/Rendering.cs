@@ -113,7 +113,14 @@ namespace UnityEngine
 
     public class Light : Behaviour
     {
-        public float intensity = 1;
+        float brightness = 1;
+
+        /// <summary>Kept within 0 to 8, the range the engine's lights take.</summary>
+        public float intensity
+        {
+            get => brightness;
+            set => brightness = Math.Clamp(value, 0, 8);
+        }
     }
 
     public class Canvas : Behaviour { }
