@@ -162,7 +162,7 @@ public class Builder : MonoBehaviour
         {
             // Cycling swaps to the linked prefab and keeps the current rotation and scale. The
             // name check below then rebuilds the ghost.
-            if (cycleBuilding && currentBuildingScript.buildingCyle != null)
+            if (cycleBuilding && currentBuildingScript != null && currentBuildingScript.buildingCyle != null)
             {
                 buildingToSpawn = currentBuildingScript.buildingCyle;
                 previousScale = currentBuilding.transform.localScale;

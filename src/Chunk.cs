@@ -72,9 +72,9 @@ public class Chunk : MonoBehaviour
 
     void Update()
     {
-        // CheckCache runs only when the centre point is unchanged, because || stops at the first
-        // true operand.
-        if (cachedCP != centerPoint || CheckCache())
+        // CheckCache runs first, so a corner changed in the same frame as the centre point still
+        // reaches the neighbours before the cache is overwritten.
+        if (CheckCache() || cachedCP != centerPoint)
         {
             cachedCP = centerPoint;
             UpdateCache();
@@ -450,9 +450,8 @@ public class Chunk : MonoBehaviour
 
     void UpdateChunk()
     {
-        // Removed by transform.position, while Generate adds by local position; the keys only
-        // match when the container sits at the origin.
-        Map.chunkDictionary.Remove(transform.position);
+        // Removed by position, the key Generate added it under.
+        Map.chunkDictionary.Remove(position);
         terrainGenerated = false;
         initialized = false;
         generating = true;

@@ -119,9 +119,8 @@ public class TerrainFeature : MonoBehaviour {
     {
         chunks.ForEach((p) =>
         {
-            // Removal uses world position; this only matches the keys added by Generate when the
-            // container is at the origin.
-            Map.chunkDictionary.Remove(p.transform.position);
+            // Removed by position, the key Generate added it under, wherever the feature now stands.
+            Map.chunkDictionary.Remove(p.position);
             DestroyImmediate(p.gameObject);
         });
         chunks.Clear();

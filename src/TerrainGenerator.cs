@@ -66,10 +66,10 @@ public class TerrainGenerator {
                 }
                 if (p.z != chunk.position.z) {
                     if (p.z > chunk.position.z) {
-                        YIndexFinder(ref initialPoints, true, foundChunkNeighbor.zPosEdge, new int[] { 2, 3 });
+                        YIndexFinder(ref initialPoints, false, foundChunkNeighbor.zNegEdge, new int[] { 0, 3 });
                     }
                     else {
-                        YIndexFinder(ref initialPoints, true, foundChunkNeighbor.zNegEdge, new int[] { 3, 2 });
+                        YIndexFinder(ref initialPoints, false, foundChunkNeighbor.zPosEdge, new int[] { 1, 2 });
                     }
                 }
             });
@@ -270,8 +270,10 @@ public class TerrainGenerator {
         }
         mesh.normals = normals;
         Vector2[] UV = new Vector2[verticyRefrence.Count];
+        Vector3[] vertices = mesh.vertices;
         for (int i = 0; i < UV.Length; i++) {
-            UV[i] = Vector3.up;
+            // The tile's x and z, -5 to 5, span the texture once.
+            UV[i] = new Vector2((vertices[i].x + 5) / 10, (vertices[i].z + 5) / 10);
         }
         mesh.uv = UV;
 

@@ -62,7 +62,8 @@ public class XRotator : MonoBehaviour
             }
         }
         else if (currentXRotation > 350 && light.intensity < 1) {
-            light.intensity += .01f;
+            // Three times the fade-out step, as the sun moves three times as fast here.
+            light.intensity = Mathf.Clamp(light.intensity + .03f, 0, 1);
         }
 
         if (currentXRotation >= 360) {

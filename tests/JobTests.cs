@@ -147,11 +147,13 @@ public class JobTests
     public void CycleAndGrab()
     {
         string output = Play("game", "mouse 400 300", "click \"House Button\"", "", "C", "", "", "show", "show Cost",
-            "R", "RightBracket", "Mouse0", "", "Mouse1", "", "show", "Mouse2", "", "", "show Tower");
+            "R", "RightBracket", "Mouse0", "C", "Mouse1", "", "show", "Mouse2", "", "", "show Tower");
         string[] trees = output.Split("Terrain (active)").Skip(1).ToArray();
         Assert.Contains("\nTower (active)", trees[0]);
         Assert.DoesNotContain("\nHouse (active)", trees[0]);
         Assert.Contains("text: - $2500", Shown(output, "Cost"));
+        // C in the frame after placing, with no ghost yet, changes nothing.
+        Assert.DoesNotContain("Exception", output);
         Assert.Equal(1, Count(trees[1], @"^Tower \(active\)"));
         // The grabbed copy takes the placed building's prefab, rotation and scale.
         Assert.Contains("euler (0, 90, 0) scale (1.2, 1.2, 1.2)", Shown(output, "Tower", 1));
@@ -215,7 +217,7 @@ public class JobTests
     {
         string output = Play("game", "wait 1", "show Sun", "KeypadEnter", "KeypadPlus", "KeypadPlus", "KeypadMinus", "show Sun",
             "set Sun currentXRotation 175", "wait 1", "show Sun", "show Moon", "set Sun currentXRotation 200", "wait 1", "show Moon",
-            "set Sun currentXRotation 172", "wait 2", "show Sun");
+            "set Sun currentXRotation 172", "wait 2", "show Sun", "KeypadEnter", "set Sun currentXRotation 350", "wait 2", "show Sun");
         Assert.Contains("euler (2.55, 315, 0)", Shown(output, "Sun"));
         string byHand = Shown(output, "Sun", 1);
         Assert.Contains("euler (2.65, 315, 0)", byHand);
@@ -225,6 +227,8 @@ public class JobTests
         Assert.Contains("intensity: 0.25", Shown(output, "Moon", 1));
         // Faded out, the sun stops at 0.
         Assert.Contains("intensity: 0\n", Shown(output, "Sun", 3));
+        // Turning on its own from 350 to 360, the sun comes back to full light.
+        Assert.Contains("intensity: 1\n", Shown(output, "Sun", 4));
     }
 
     [Fact]

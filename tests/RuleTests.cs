@@ -44,6 +44,38 @@ public class RuleTests
         // Without a centre point, the centre is the corners' average.
         points = TerrainGenerator.InitializeTileVerticies(0, chunk, new float[] { 1, 2, 3, 4 }).SelectMany(q => q).ToList();
         Assert.Contains(new Vector3(0, 2.5f, 0), points);
+
+        // Without heights, the corners facing the neighbour below on z take the height of its edge.
+        Chunk below = new GameObject().AddComponent<Chunk>();
+        below.position = new Vector3(0, 0, 1000);
+        below.zPosEdge.AddRange(new[] { new Vector3(5, 2, 5), new Vector3(-5, 2, 5) });
+        Map.chunkDictionary.Add(below.position, below);
+        chunk.position = new Vector3(0, 0, 1010);
+        points = TerrainGenerator.InitializeTileVerticies(0, chunk).SelectMany(q => q).ToList();
+        Assert.Contains(new Vector3(5, 2, -5), points);
+        Assert.Contains(new Vector3(-5, 2, -5), points);
+        Assert.Contains(new Vector3(5, 0, 5), points);
+    }
+
+    [Fact]
+    public void GeneratedFeatureSharesCornersAndResetsWhereverItStands()
+    {
+        TerrainFeature feature = new GameObject().AddComponent<TerrainFeature>();
+        feature.Generate();
+        // A corner changed in the same frame as the centre point still reaches the neighbours.
+        feature.chunks[11].centerPoint = new Vector3(0, 3, 0);
+        feature.chunks[11].yPoints[0] = 5;
+        Engine.Frame();
+        Assert.Equal(5, feature.chunks[21].yPoints[3]);
+        Assert.Equal(5, feature.chunks[22].yPoints[2]);
+
+        // Reset after the feature was moved still forgets its chunks, so Generate can run again.
+        feature.transform.position = new Vector3(100, 0, 0);
+        feature.Reset();
+        feature.transform.position = Vector3.zero;
+        feature.Generate();
+        Assert.Equal(100, feature.chunks.Count);
+        feature.Reset();
     }
 
     class Queue : JalverixThread
