@@ -84,16 +84,16 @@ public class Chunk : MonoBehaviour
 
     private bool CheckCache()
     {
-        bool testing = false;
+        bool changed = false;
         for(int i = 0; i < 4; i++)
         {
             // Only corners that differ from the cache are copied to neighbours; copying the same
             // value back does not count as another change for this chunk.
             if(yPoints[i] != cachedYPoints[i])
             {
-                Chunk x = null;
-                Chunk y = null;
-                Chunk z = null;
+                Chunk xNeighbor = null;
+                Chunk zNeighbor = null;
+                Chunk diagonalNeighbor = null;
 
                 switch(i)
                 {
@@ -105,28 +105,28 @@ public class Chunk : MonoBehaviour
                         {
                             if (parentFeature.chunks[f].position == new Vector3(position.x + 10, 0, position.z))
                             {
-                                x = parentFeature.chunks[f];
+                                xNeighbor = parentFeature.chunks[f];
                             }
                             else if (parentFeature.chunks[f].position == new Vector3(position.x, 0, position.z + 10))
                             {
-                                y = parentFeature.chunks[f];
+                                zNeighbor = parentFeature.chunks[f];
                             }
                             else if (parentFeature.chunks[f].position == new Vector3(position.x + 10, 0, position.z + 10))
                             {
-                                z = parentFeature.chunks[f];
+                                diagonalNeighbor = parentFeature.chunks[f];
                             }
                         }
-                        if (x != null)
+                        if (xNeighbor != null)
                         {
-                            x.yPoints[3] = yPoints[i];
+                            xNeighbor.yPoints[3] = yPoints[i];
                         }
-                        if (y != null)
+                        if (zNeighbor != null)
                         {
-                            y.yPoints[1] = yPoints[i];
+                            zNeighbor.yPoints[1] = yPoints[i];
                         }
-                        if (z != null)
+                        if (diagonalNeighbor != null)
                         {
-                            z.yPoints[2] = yPoints[i];
+                            diagonalNeighbor.yPoints[2] = yPoints[i];
                         }
                         break;
                     case 1:
@@ -134,28 +134,28 @@ public class Chunk : MonoBehaviour
                         {
                             if (parentFeature.chunks[f].position == new Vector3(position.x + 10, 0, position.z))
                             {
-                                x = parentFeature.chunks[f];
+                                xNeighbor = parentFeature.chunks[f];
                             }
                             else if (parentFeature.chunks[f].position == new Vector3(position.x, 0, position.z - 10))
                             {
-                                y = parentFeature.chunks[f];
+                                zNeighbor = parentFeature.chunks[f];
                             }
                             else if (parentFeature.chunks[f].position == new Vector3(position.x + 10, 0, position.z - 10))
                             {
-                                z = parentFeature.chunks[f];
+                                diagonalNeighbor = parentFeature.chunks[f];
                             }
                         }
-                        if (x != null)
+                        if (xNeighbor != null)
                         {
-                            x.yPoints[2] = yPoints[i];
+                            xNeighbor.yPoints[2] = yPoints[i];
                         }
-                        if (y != null)
+                        if (zNeighbor != null)
                         {
-                            y.yPoints[0] = yPoints[i];
+                            zNeighbor.yPoints[0] = yPoints[i];
                         }
-                        if (z != null)
+                        if (diagonalNeighbor != null)
                         {
-                            z.yPoints[3] = yPoints[i];
+                            diagonalNeighbor.yPoints[3] = yPoints[i];
                         }
                         break;
                     case 2:
@@ -163,28 +163,28 @@ public class Chunk : MonoBehaviour
                         {
                             if (parentFeature.chunks[f].position == new Vector3(position.x - 10, 0, position.z))
                             {
-                                x = parentFeature.chunks[f];
+                                xNeighbor = parentFeature.chunks[f];
                             }
                             else if (parentFeature.chunks[f].position == new Vector3(position.x, 0, position.z - 10))
                             {
-                                y = parentFeature.chunks[f];
+                                zNeighbor = parentFeature.chunks[f];
                             }
                             else if (parentFeature.chunks[f].position == new Vector3(position.x - 10, 0, position.z - 10))
                             {
-                                z = parentFeature.chunks[f];
+                                diagonalNeighbor = parentFeature.chunks[f];
                             }
                         }
-                        if (x != null)
+                        if (xNeighbor != null)
                         {
-                            x.yPoints[1] = yPoints[i];
+                            xNeighbor.yPoints[1] = yPoints[i];
                         }
-                        if (y != null)
+                        if (zNeighbor != null)
                         {
-                            y.yPoints[3] = yPoints[i];
+                            zNeighbor.yPoints[3] = yPoints[i];
                         }
-                        if (z != null)
+                        if (diagonalNeighbor != null)
                         {
-                            z.yPoints[0] = yPoints[i];
+                            diagonalNeighbor.yPoints[0] = yPoints[i];
                         }
                         break;
                     case 3:
@@ -192,39 +192,39 @@ public class Chunk : MonoBehaviour
                         {
                             if (parentFeature.chunks[f].position == new Vector3(position.x - 10, 0, position.z))
                             {
-                                x = parentFeature.chunks[f];
+                                xNeighbor = parentFeature.chunks[f];
                             }
                             else if (parentFeature.chunks[f].position == new Vector3(position.x, 0, position.z + 10))
                             {
-                                y = parentFeature.chunks[f];
+                                zNeighbor = parentFeature.chunks[f];
                             }
                             else if (parentFeature.chunks[f].position == new Vector3(position.x - 10, 0, position.z + 10))
                             {
-                                z = parentFeature.chunks[f];
+                                diagonalNeighbor = parentFeature.chunks[f];
                             }
                         }
-                        if (x != null)
+                        if (xNeighbor != null)
                         {
-                            x.yPoints[0] = yPoints[i];
+                            xNeighbor.yPoints[0] = yPoints[i];
                         }
-                        if (y != null)
+                        if (zNeighbor != null)
                         {
-                            y.yPoints[2] = yPoints[i];
+                            zNeighbor.yPoints[2] = yPoints[i];
                         }
-                        if (z != null)
+                        if (diagonalNeighbor != null)
                         {
-                            z.yPoints[1] = yPoints[i];
+                            diagonalNeighbor.yPoints[1] = yPoints[i];
                         }
                         break;
                 }
 
                 // Any changed corner makes the chunk rebuild, whether or not a neighbour was
                 // found.
-                testing = true;
+                changed = true;
             }
         }
 
-        return testing;
+        return changed;
     }
 
     private void UpdateCache()

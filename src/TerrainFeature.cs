@@ -56,15 +56,15 @@ public class TerrainFeature : MonoBehaviour {
     public void Generate()
     {
         generated = true;
-        int z = 0;
+        int chunkNumber = 0;
 
         CheckForNullObjects();
         for(int i = 0; i < 10; i++)
         {
             for(int f = 0; f < 10; f++)
             {
-                z += 1;
-                GameObject chunk = new GameObject("Chunk " + z);
+                chunkNumber += 1;
+                GameObject chunk = new GameObject("Chunk " + chunkNumber);
                 chunk.tag = "Ground";
                 Chunk chunkScript = chunk.AddComponent<Chunk>();
                 chunkScript.parentFeature = this;
