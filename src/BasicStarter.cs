@@ -9,6 +9,6 @@ public class BasicStarter : MonoBehaviour
     void Start()
     {
         //All "Core" things should be located in the CoreThread.
-        CoreThread coreThread = new CoreThread();
+        new CoreThread();
     }
 }

@@ -34,11 +34,11 @@ public class Movement : MonoBehaviour
 
     private void FixedUpdate()
     {
-        RaycastHit ray;
-        // The ray result is used below even when nothing is hit; ray.collider is null then, and
+        RaycastHit hit;
+        // The result is used below even when nothing is hit; hit.collider is null then, and
         // both height checks test for that.
-        Physics.Raycast(gameObject.transform.position, Vector3.down, out ray);
-        Debug.DrawLine(transform.position, ray.point);
+        Physics.Raycast(gameObject.transform.position, Vector3.down, out hit);
+        Debug.DrawLine(transform.position, hit.point);
 
         float newSpeed = speed;
 
@@ -84,25 +84,25 @@ public class Movement : MonoBehaviour
             hovering = false;
             transform.position = new Vector3(transform.position.x, transform.position.y + newSpeed, transform.position.z);
         }
-        else if((ray.collider != null && ray.distance > distanceCutoff + 0.1) || ray.collider == null)
+        else if((hit.collider != null && hit.distance > distanceCutoff + 0.1) || hit.collider == null)
         {
             if(Input.GetKey(KeyCode.LeftShift))
             {
                 transform.position = new Vector3(transform.position.x, transform.position.y - newSpeed, transform.position.z);
             }
         }
-        if(ray.collider != null)
+        if(hit.collider != null)
         {
             // The 0.05 margin is smaller than the 0.1 descent margin, so a hover and a descent
             // never both act at the same height.
-            if (ray.distance <= distanceCutoff + 0.05 || alwaysHover)
+            if (hit.distance <= distanceCutoff + 0.05 || alwaysHover)
             {
                 if(!Input.GetKey(KeyCode.Space))
                 {
                     hovering = true;
                     // Uses full speed, not newSpeed, so quarter speed does not slow the snap back
                     // to hover height.
-                    transform.position = Vector3.MoveTowards(transform.position, new Vector3(transform.position.x, ray.point.y + distanceCutoff, transform.position.z), speed);
+                    transform.position = Vector3.MoveTowards(transform.position, new Vector3(transform.position.x, hit.point.y + distanceCutoff, transform.position.z), speed);
                 }
             }
         }

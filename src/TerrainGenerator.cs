@@ -135,12 +135,12 @@ public class TerrainGenerator {
     /// <param name="squareCoordinates">Square Coordinates that were passed in will determine to midpoint.
     /// Offsets will be based on this</param>
     private static List<List<Vector3>> InitializeASquare(List<Vector3> squareCoordinates, float biomeOffset, Vector3? inMidpoint = null) {
-        Vector3 toAverage1;
+        Vector3 midpoint;
         if (inMidpoint == null) {
-            toAverage1 = AverageVectors(squareCoordinates);
+            midpoint = AverageVectors(squareCoordinates);
         }
         else {
-            toAverage1 = (Vector3)inMidpoint;
+            midpoint = (Vector3)inMidpoint;
         }
         Vector3 northEast = new Vector3();
         Vector3 northWest = new Vector3();
@@ -150,19 +150,19 @@ public class TerrainGenerator {
         // stays at (0,0,0).
         foreach (Vector3 coords in squareCoordinates) {
             //Get the NorthEastern Corner
-            if (coords.x > toAverage1.x && coords.z > toAverage1.z) {
+            if (coords.x > midpoint.x && coords.z > midpoint.z) {
                 northEast = coords;
             }
             //Get the SouthEastern Corner
-            else if (coords.x > toAverage1.x && coords.z < toAverage1.z) {
+            else if (coords.x > midpoint.x && coords.z < midpoint.z) {
                 southEast = coords;
             }
             //Get the NorthWestern Corner
-            else if (coords.x < toAverage1.x && coords.z > toAverage1.z) {
+            else if (coords.x < midpoint.x && coords.z > midpoint.z) {
                 northWest = coords;
             }
             //Get the SouthWestern Corner
-            else if (coords.x < toAverage1.x && coords.z < toAverage1.z) {
+            else if (coords.x < midpoint.x && coords.z < midpoint.z) {
                 southWest = coords;
             }
         }
@@ -176,25 +176,25 @@ public class TerrainGenerator {
         List<Vector3> upperSquareLeft = new List<Vector3>() {
                     northWest,
                     northNeighbor,
-                    toAverage1,
+                    midpoint,
                     westNeighbor
                 };
         List<Vector3> upperSquareRight = new List<Vector3>() {
                     northEast,
                     eastNeighbor,
-                    toAverage1,
+                    midpoint,
                     northNeighbor
                 };
         List<Vector3> bottomSquareLeft = new List<Vector3>() {
                     southWest,
                     westNeighbor,
-                    toAverage1,
+                    midpoint,
                     southNeighbor
                 };
         List<Vector3> bottomSquareRight = new List<Vector3>() {
                     southEast,
                     southNeighbor,
-                    toAverage1,
+                    midpoint,
                     eastNeighbor
                 };
 
@@ -260,11 +260,9 @@ public class TerrainGenerator {
         // Vertices go in before triangles because Unity checks the triangle indices against the
         // current vertex count.
         mesh.triangles = newTriangles.ToArray();
-        int descriptorValue = verticyRefrence.Count;
 
         //Normals Calculation...to make Lighting look awesome
-        Vector3[] normals = new Vector3[descriptorValue];
-        Vector3 chunkPos = chunk.transform.position;
+        Vector3[] normals = new Vector3[verticyRefrence.Count];
         for (int i = 0; i < normals.Length; i++) {
             normals[i] = Vector3.up;
         }

@@ -28,8 +28,7 @@ namespace FendeMex.Interfaces
                             {
                                 GameObject singleton = new GameObject();
                                 singleton.name = typeof(T).Name;
-                                T singletonAdded = singleton.AddComponent<T>();
-                                _instance = singletonAdded;
+                                _instance = singleton.AddComponent<T>();
                             }
                             else
                             {
